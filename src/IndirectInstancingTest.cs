@@ -1,5 +1,13 @@
+using System.Runtime.InteropServices;
 using UnityEngine;
 
+// Per-instance data of the indirect shaders, padded to the buffer stride INDIRECT_SHADER_DATA_SIZE
+[StructLayout(LayoutKind.Sequential, Size = IndirectInstancingTest.INDIRECT_SHADER_DATA_SIZE)]
+public struct IndirectShaderData
+{
+    public Matrix4x4 PositionMatrix;
+    public Matrix4x4 InversePositionMatrix;
+}
 
 public class IndirectInstancingTest : MonoBehaviour
 {

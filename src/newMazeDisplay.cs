@@ -1,6 +1,10 @@
 using UnityEngine;	//For all monobehaviors
 
 
+public enum Axis { X, Y, Z, IMPOSSIBLE }
+
+public enum WallState { EXTERNAL, INTERNAL, IMPOSSIBLE }
+
 public class Pillar {
     public int meshIndex;
 

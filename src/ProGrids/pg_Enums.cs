@@ -3,6 +3,10 @@ using System;
 
 namespace ProGrids
 {
+	public enum Axis { X, Y, Z, NegX, NegY, NegZ }
+
+	public enum SnapUnit { Meter, Centimeter, Millimeter, Inch, Foot, Yard, Parsec }
+
 	public static class pg_Enum
 	{
 		public static Vector3 InverseAxisMask(Vector3 v, Axis axis)
