@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEditor;
 using System.Collections.Generic;
 
 /// <summary>
@@ -169,7 +170,7 @@ public class FortPartBaker : MonoBehaviour {
 				Vector4 uv1 = new Vector4(uv.x, uv.y, p.startTime, p.duration);
 				uvs.Add(uv1);
 				Vector3 absPlankOrigin = planktr.TransformPoint(Vector3.zero);
-				Vector3 plankOrigin = transform.InverseTransformDirection(absPlankOrigin);
+				Vector3 plankOrigin = transform.InverseTransformPoint(absPlankOrigin);
 				Vector4 uv2 = new Vector4(p.offsetPosition.x, p.offsetPosition.y, p.offsetPosition.z, plankOrigin.x);
 				uv2s.Add(uv2);
 				Vector4 uv3 = new Vector4(p.offsetRotation.x, p.offsetRotation.y, p.offsetRotation.z, plankOrigin.y);
@@ -201,5 +202,11 @@ public class FortPartBaker : MonoBehaviour {
 	}
 
 	void SaveMesh(Mesh mesh, string name, bool makeNewInstance, bool optimizeMesh){
+		Mesh meshToSave = makeNewInstance ? Object.Instantiate(mesh) : mesh;
+		if (optimizeMesh) {
+			MeshUtility.Optimize(meshToSave);
+		}
+		AssetDatabase.CreateAsset(meshToSave, "Assets/" + name + ".asset");
+		AssetDatabase.SaveAssets();
 	}
 }

@@ -47,14 +47,15 @@ public class Screenshotter : MonoBehaviour
     
     public void ScreenShot(int ss = 1, string sizeString=null)
     {
-        // Path is joined without a separator, so it must end in one, and the folder must already
-        // exist. Example name: Screenshots/screenshotter_x2_<ticks>.png.
+        // Path is joined without a separator, so it must end in one; the folder is made when missing.
+        // Example name: Screenshots/screenshotter_x2_<ticks>.png.
         string path = Path + Name + "_" + (sizeString ?? ("x"+ss)) + "_" + DateTime.UtcNow.Ticks + ".png";
 
         Debug.Log(path);
         
         // The multiplier scales the screen resolution, so 1920x1080 at 8 gives 15360x8640.
         Texture2D screenShot = ScreenCapture.CaptureScreenshotAsTexture(ss);
+        Directory.CreateDirectory(Path);
         File.WriteAllBytes(path, screenShot.EncodeToPNG());
         // Textures are not freed by garbage collection, so each capture is destroyed here.
         Destroy(screenShot);
