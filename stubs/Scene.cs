@@ -152,6 +152,7 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
+        public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
     }
 
     public class Transform : Component
