@@ -60,3 +60,55 @@ public class FortTests
         Assert.All(planks, p => Assert.InRange(p.duration, 5, 6));
     }
 }
+
+public class FortPlankTests
+{
+    [Fact]
+    public void PlankPosesLerpsAndBakesIntoItsOwnMesh()
+    {
+        SceneHost.Reset();
+        Mesh shared = Scenes.Triangle();
+        GameObject plankObject = new GameObject("Plank");
+        plankObject.transform.localPosition = new Vector3(1, 2, 3);
+        plankObject.AddComponent<MeshFilter>().sharedMesh = shared;
+        FortPlank plank = plankObject.AddComponent<FortPlank>();
+        plank.setRestingTransform = true;
+        SceneHost.Frame();
+        Transform transform = plankObject.transform;
+        transform.localPosition = new Vector3(0, 5, 0);
+        transform.localEulerAngles = new Vector3(0, 90, 0);
+        transform.localScale = new Vector3(2, 2, 2);
+        plank.setSpawnTransform = true;
+        SceneHost.Frame();
+        Assert.Equal(new Vector3(0, -5, 0), plank.offsetPosition);
+        Assert.Equal(new Vector3(0, -90, 0), plank.offsetRotation);
+        Assert.Equal(new Vector3(-1, -1, -1), plank.offsetScale);
+
+        plank.lerpMode = true;
+        plank.Lerp = 0;
+        SceneHost.Frame();
+        Assert.Equal(new Vector3(0, 5, 0), transform.localPosition);
+        Assert.Equal(new Vector3(2, 2, 2), transform.localScale);
+        plank.Lerp = 1;
+        SceneHost.Frame();
+        Assert.Equal(Vector3.zero, transform.localPosition);
+        Assert.Equal(Vector3.zero, transform.localEulerAngles);
+
+        plank.startTime = 2;
+        plank.duration = 3;
+        plank.bakeUVs = true;
+        SceneHost.Frame();
+        Mesh own = plankObject.GetComponent<MeshFilter>().sharedMesh;
+        Assert.NotSame(shared, own);
+        Assert.Equal(new Vector3(1, 2, 3), own.vertices[0]);
+        List<Vector4>[] uvs = { new List<Vector4>(), new List<Vector4>(), new List<Vector4>(), new List<Vector4>() };
+        for (int channel = 0; channel < 4; channel++) own.GetUVs(channel, uvs[channel]);
+        Assert.All(uvs[0], uv => Assert.Equal((2f, 3f), (uv.z, uv.w)));
+        Assert.All(uvs[1], uv => Assert.Equal(new Vector4(0, -5, 0, 0), uv));
+        Assert.All(uvs[2], uv => Assert.Equal(new Vector4(0, -90, 0, 0), uv));
+        Assert.All(uvs[3], uv => Assert.Equal(new Vector4(-1, -1, -1, 0), uv));
+        Assert.Equal(Vector3.zero, shared.vertices[0]);
+        shared.GetUVs(1, uvs[1]);
+        Assert.Empty(uvs[1]);
+    }
+}
