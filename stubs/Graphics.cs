@@ -92,16 +92,10 @@ namespace UnityEngine
     public class ComputeBuffer
     {
         public int count { get; }
-        public int stride { get; }
-        public ComputeBufferType type { get; }
         Array data;
 
-        public ComputeBuffer(int count, int stride, ComputeBufferType type = ComputeBufferType.Default)
-        {
-            this.count = count;
-            this.stride = stride;
-            this.type = type;
-        }
+        // The stride and type only tell the GPU how to read the data
+        public ComputeBuffer(int count, int stride, ComputeBufferType type = ComputeBufferType.Default) => this.count = count;
 
         public void SetData(Array array) => data = (Array)array.Clone();
         public void GetData(Array array) => Array.Copy(data, array, Math.Min(data.Length, array.Length));

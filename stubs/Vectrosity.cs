@@ -9,18 +9,15 @@ namespace Vectrosity
 
     public class VectorLine
     {
-        public string name;
         public List<Vector3> points3;
-        public float lineWidth;
         public LineType lineType;
         public Color color;
         public Material material;
 
+        // The name and width only matter on screen
         public VectorLine(string name, List<Vector3> points, float width, LineType lineType)
         {
-            this.name = name;
             points3 = points;
-            lineWidth = width;
             this.lineType = lineType;
         }
 
