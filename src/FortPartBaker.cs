@@ -161,6 +161,8 @@ public class FortPartBaker : MonoBehaviour {
 				normals.Add(normal);
 				Vector4 worldTangent = planktr.TransformDirection(mesh.tangents[i]);
 				Vector4 tangent = transform.InverseTransformDirection(worldTangent);
+				// Directions drop w; keep the handedness the bitangent is built from.
+				tangent.w = mesh.tangents[i].w;
 				tangents.Add(tangent);
 				Color col = p.color;
 				colors.Add(col);

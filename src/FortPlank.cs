@@ -140,7 +140,7 @@ public class FortPlank : MonoBehaviour {
 		for (var i = 0; i < vertices.Count; i ++) {
 			vertices[i] = transform.TransformPoint(vertices[i]);
 			normals[i] = transform.TransformDirection(normals[i]);
-			tangents[i] = transform.TransformDirection(tangents[i]);
+			tangents[i] = (Vector4)transform.TransformDirection(tangents[i]) + new Vector4(0, 0, 0, tangents[i].w);
 		}
 		// With the transform reset, the inverse transform leaves vertices at their old
 		// parent-space positions.
@@ -150,7 +150,7 @@ public class FortPlank : MonoBehaviour {
 		for (var i = 0; i < vertices.Count; i ++) {
 			vertices[i] = transform.InverseTransformPoint(vertices[i]);
 			normals[i] = transform.InverseTransformDirection(normals[i]);
-			tangents[i] = transform.InverseTransformDirection(tangents[i]);
+			tangents[i] = (Vector4)transform.InverseTransformDirection(tangents[i]) + new Vector4(0, 0, 0, tangents[i].w);
 		}
 		mesh.SetVertices(vertices);
 		mesh.SetNormals(normals);

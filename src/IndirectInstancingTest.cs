@@ -46,6 +46,14 @@ public class IndirectInstancingTest : MonoBehaviour
         Draw();
     }
 
+    private void OnDestroy()
+    {
+        if (argsBuffer != null)
+            argsBuffer.Release();
+        if (matrixBuffer != null)
+            matrixBuffer.Release();
+    }
+
     /// <summary>
     /// One draw-call to rule them all.
     /// </summary>

@@ -90,7 +90,7 @@ public class InstancingTest : MonoBehaviour
                 Matrix4x4 transform = Matrix4x4.TRS(position, rotation, scale);
 
                 float r = Random.Range(0, 1f);
-                if (r < 0.5f)
+                if (r < 0.5f && finalTransforms.Count > 0)
                 {
                     finalTransforms[Random.Range(0,finalTransforms.Count)].Add(transform);
                 }
@@ -107,7 +107,7 @@ public class InstancingTest : MonoBehaviour
                 Matrix4x4 transform = Matrix4x4.TRS(position, rotation, scale);
 
                 float r = Random.Range(0, 1f);
-                if (r < 0.5f)
+                if (r < 0.5f && finalTransforms.Count > 0)
                 {
                     finalTransforms[Random.Range(0, finalTransforms.Count)].Add(transform);
                 }

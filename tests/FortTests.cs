@@ -38,6 +38,7 @@ public class FortTests
         Assert.Equal(new[] { 0, 1, 2, 3, 4, 5 }, combined.triangles);
         List<Vector4>[] uvs = { new List<Vector4>(), new List<Vector4>(), new List<Vector4>(), new List<Vector4>() };
         for (int channel = 0; channel < 4; channel++) combined.GetUVs(channel, uvs[channel]);
+        Assert.All(combined.tangents, t => Assert.Equal(1f, t.w));
         for (int v = 0; v < 6; v++)
         {
             FortPlank plank = planks[v / 3];
@@ -74,6 +75,7 @@ public class FortPlankTests
         FortPlank plank = plankObject.AddComponent<FortPlank>();
         plank.setRestingTransform = true;
         SceneHost.Frame();
+        Assert.All(plankObject.GetComponent<MeshFilter>().mesh.tangents, t => Assert.Equal(1f, t.w));
         Transform transform = plankObject.transform;
         transform.localPosition = new Vector3(0, 5, 0);
         transform.localEulerAngles = new Vector3(0, 90, 0);

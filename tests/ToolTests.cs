@@ -132,7 +132,7 @@ public class ToolTests
         Assert.Equal(new Vector3(0, 2, 0), pg_Enum.AxisMask(v, ProGrids.Axis.Y));
         Assert.Equal(new Vector3(1, 2, 0), pg_Enum.InverseAxisMask(v, ProGrids.Axis.NegZ));
         Assert.Equal(new Vector3(0, 2, 3), pg_Enum.InverseAxisMask(v, ProGrids.Axis.X));
-        float[] values = { 1f, .01f, .001f, .025399987f, .3048f, 1.093610f, 5f };
+        float[] values = { 1f, .01f, .001f, .025399987f, .3048f, .9144f, 5f };
         Assert.Equal(values, System.Enum.GetValues<SnapUnit>().Select(pg_Enum.SnapUnitValue));
     }
 }

@@ -92,11 +92,9 @@ namespace ProGrids
 
 				/**
 				 * 1 unit is equal to 1 meter. 0.914400 units is equal to 1yd (1 yard)
-				 * 1 / 0.914400 - Sorry for the oddity here, but 1 / 0.914400 is equal to 1.093610
-				 * which is the conversion factor between meters and yards.
 				 */
 				case SnapUnit.Yard:
-					return 1.093610f;
+					return .9144f;
 
 				/**
 				 * 1 unit is equal to 1 meter.  1Mpc (1 megaparsec) is equal to 5 units.
