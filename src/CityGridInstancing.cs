@@ -171,7 +171,7 @@ public class CityGridInstancing : MonoBehaviour
         block.SetBuffer("matrixBuffer", matrixBuffer);
         matrixBlocks.Add(block);
 
-        uint[] args = new uint[5] { (uint)mesh.GetIndexCount(0), (uint)data.Length, (uint)mesh.GetIndexStart(0), (uint)mesh.GetBaseVertex(0), 0 };
+        uint[] args = new uint[5] { mesh.GetIndexCount(0), (uint)data.Length, mesh.GetIndexStart(0), mesh.GetBaseVertex(0), 0 };
         ComputeBuffer argsBuffer = new ComputeBuffer(1, args.Length * sizeof(uint), ComputeBufferType.IndirectArguments);
         argsBuffer.SetData(args);
         argsBuffers.Add(argsBuffer);

@@ -164,8 +164,7 @@ public class FortPartBaker : MonoBehaviour {
 				// Directions drop w; keep the handedness the bitangent is built from.
 				tangent.w = mesh.tangents[i].w;
 				tangents.Add(tangent);
-				Color col = p.color;
-				colors.Add(col);
+				colors.Add(p.color);
 				Vector2 uv = mesh.uv[i];
 				// UV0 zw holds startTime and duration; UV1 to UV3 xyz hold position, rotation and
 				// scale offsets, w splitting the plank origin x, y, z.
@@ -181,7 +180,7 @@ public class FortPartBaker : MonoBehaviour {
 				uv4s.Add(uv4);
 			}
 			for (int i = 0; i < mesh.triangles.Length; i ++) {
-				indices.Add((mesh.triangles[i] + offset));
+				indices.Add(mesh.triangles[i] + offset);
 			}
 		}
 		// A fresh Mesh is built on every bake.

@@ -93,10 +93,10 @@ public class IndirectInstancingTest : MonoBehaviour
 
         if (mesh != null)
         {
-            args[0] = (uint)mesh.GetIndexCount(subMeshIndex);
+            args[0] = mesh.GetIndexCount(subMeshIndex);
             args[1] = (uint)instanceCount;
-            args[2] = (uint)mesh.GetIndexStart(subMeshIndex);
-            args[3] = (uint)mesh.GetBaseVertex(subMeshIndex);
+            args[2] = mesh.GetIndexStart(subMeshIndex);
+            args[3] = mesh.GetBaseVertex(subMeshIndex);
         }
         else
         {
